@@ -40,7 +40,6 @@ namespace BatLBlocks
         public static int height;
 
         public GameSettings gameSettings;
-        public BloomComponent bloom;
         public ExplosionParticleSystem explosion;
         public ExplosionSmokeParticleSystem smoke;
         public SmokePlumeParticleSystem smokePlume;
@@ -121,7 +120,7 @@ namespace BatLBlocks
             // add the game state managers
             stateManager.GameStates.Add(TetrisGameState.Playing, new PlayingGameState(this));
             stateManager.GameStates.Add(TetrisGameState.MainMenu, new MainMenuGameState(this, ""));
-            stateManager.GameStates.Add(TetrisGameState.OptionsMenu, new OptionsGameState(this));
+            stateManager.GameStates.Add(TetrisGameState.OptionsMenu, new GameOptionsGameState(this));
             stateManager.GameStates.Add(TetrisGameState.GameOptionsMenu, new GameOptionsGameState(this));
             stateManager.GameStates.Add(TetrisGameState.Paused, new PausedGameState(this));
             stateManager.GameStates.Add(TetrisGameState.BetweenRounds, new BetweenRoundsState(this));
