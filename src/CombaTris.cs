@@ -128,7 +128,7 @@ namespace BatLBlocks
             stateManager.GameStates.Add(TetrisGameState.ShowHelpMenu, new HelpMenuGameState(this));
             // set the default state
 
-            stateManager.CurrentState = TetrisGameState.MainMenu;
+            stateManager.CurrentState = TetrisGameState.ShowTitleScreen;
 
             // Read after base.Initialize, when the graphics device exists. Draw passes these sizes
             // to SpriteHelper.

@@ -134,6 +134,10 @@ namespace BatLBlocks
             musicItem.OptionRight += MusicOptionRight;
             Menu.Items.Add(musicItem);
 
+            MenuItem fullScreenItem = new MenuItem("Full screen");
+            fullScreenItem.Activate += FullScreenActivate;
+            Menu.Items.Add(fullScreenItem);
+
             spacingItem = new MenuItem("");
             spacingItem.IsDisabled = true;
             Menu.Items.Add(spacingItem);

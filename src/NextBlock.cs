@@ -36,7 +36,8 @@ namespace BatLBlocks
         private TetrisGrid.BlockTypes RandomBlock()
         {
             int maxEnum = 8;
-            int minEnum = 26;
+            // With advanced blocks only, the draw starts after LastBasicBlock.
+            int minEnum = 17;
             if (game.gameSettings.useNewBlocks)
             {
                 maxEnum = 17;
@@ -66,7 +67,8 @@ namespace BatLBlocks
                 else if (game.gameSettings.equalChanceForAllBlockTypes)
                 {
                     // The result is minEnum + 1 plus a value drawn against maxEnum - minEnum - 1.
-                    // With new blocks only (min 9, max 17), that is 10 plus a draw against 7.
+                    // With new blocks only (min 9, max 17), that is 10 plus a draw against 7; with
+                    // advanced blocks only (min 17, max 25), 18 plus a draw against 7.
                     returnBlock = (TetrisGrid.BlockTypes)(1 + minEnum + RandomHelper.GetRandomInt(maxEnum - minEnum - 1));
                 }
                 else
