@@ -27,8 +27,9 @@ namespace BatLBlocks
 
         public void SetKeys(PlayerIndex playerNumber) 
         {
-            // Only the main fields are set for each player. Players Three and Four also get
-            // dualLeft, and the other dual fields keep their default value.
+            // Players Two and Four also get their keys as the dual set, which their grid reads in
+            // the two-grid game. Player Three also gets dualLeft; its other dual fields, and
+            // Player One's, keep their default value.
             switch (playerNumber) {
                 case PlayerIndex.One:
                     this.left = Keys.A;
@@ -40,13 +41,13 @@ namespace BatLBlocks
                     this.changeVictim = Keys.Z;
                 break ;
                 case PlayerIndex.Two:
-                    this.left = Keys.G;
-                    this.right = Keys.J;
-                    this.down = Keys.Y;
-                    this.drop = Keys.N;
-                    this.rotate = Keys.H;
-                    this.heal = Keys.B;
-                    this.changeVictim = Keys.M;
+                    this.dualLeft = this.left = Keys.G;
+                    this.dualRight = this.right = Keys.J;
+                    this.dualDown = this.down = Keys.Y;
+                    this.dualDrop = this.drop = Keys.N;
+                    this.dualRotate = this.rotate = Keys.H;
+                    this.dualHeal = this.heal = Keys.B;
+                    this.dualChangeVictim = this.changeVictim = Keys.M;
                 break ;
                 case PlayerIndex.Three:
                     this.dualLeft = this.left = Keys.Left;
@@ -59,12 +60,12 @@ namespace BatLBlocks
                 break ;
                 case PlayerIndex.Four:
                     this.dualLeft = this.left = Keys.NumPad4;
-                    this.right = Keys.NumPad6;
-                    this.down = Keys.NumPad2;
-                    this.drop = Keys.NumPad0;
-                    this.rotate = Keys.NumPad5;
-                    this.heal = Keys.NumPad7;
-                    this.changeVictim = Keys.NumPad9;
+                    this.dualRight = this.right = Keys.NumPad6;
+                    this.dualDown = this.down = Keys.NumPad2;
+                    this.dualDrop = this.drop = Keys.NumPad0;
+                    this.dualRotate = this.rotate = Keys.NumPad5;
+                    this.dualHeal = this.heal = Keys.NumPad7;
+                    this.dualChangeVictim = this.changeVictim = Keys.NumPad9;
                 break ;
             }
 
