@@ -657,7 +657,7 @@ namespace BatLBlocks
         /// Copies this grid's settled cells, with the falling block's cells set to Empty, into a
         /// buffer. It then fills this grid from the other grid's settled cells and writes the
         /// buffer back. Each falling block stays in place on its own grid instead of being copied
-        /// across.
+        /// across, and a settled cell that would land on it is dropped.
         /// </summary>
         private void SwapGrids(Player switchWith)
         {
@@ -677,6 +677,8 @@ namespace BatLBlocks
             {
                 for (int h = 0; h < game.gameSettings.gridHeight; h++)
                 {
+                    if (grid.floatingGrid[w, h])
+                        continue;
                     if (switchWith.grid.floatingGrid[w, h])
                         grid.grid[w, h] = TetrisGrid.BlockTypes.Empty;
                     else
@@ -687,7 +689,8 @@ namespace BatLBlocks
             {
                 for (int h = 0; h < game.gameSettings.gridHeight; h++)
                 {
-                    switchWith.grid.grid[w, h] = swapGrid[w, h];
+                    if (!switchWith.grid.floatingGrid[w, h])
+                        switchWith.grid.grid[w, h] = swapGrid[w, h];
                 }
             }
         }
