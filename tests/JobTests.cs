@@ -161,11 +161,7 @@ namespace BatLBlocks.Tests
         [Fact]
         public void Attacks_TheTestLineHitsTheVictimAndAMedKitHeals()
         {
-            NewMatch(s =>
-            {
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
-            });
+            NewMatch(HumanSeatsOneAndTwo);
             Player attacker = Seat(0);
             Player victim = Seat(1);
             Assert.Equal(2, attacker.victimNumber);

@@ -177,11 +177,7 @@ namespace BatLBlocks.Tests
         [Fact]
         public void NextBlock_SharedSequenceEachBlockTypeAndTheZVirus()
         {
-            NewMatch(s =>
-            {
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
-            });
+            NewMatch(HumanSeatsOneAndTwo);
             NextBlock first = Seat(0).grid.nextBlock;
             NextBlock second = Seat(1).grid.nextBlock;
             for (int i = 0; i < 20; i++)
@@ -256,8 +252,7 @@ namespace BatLBlocks.Tests
             NewMatch(s =>
             {
                 s.gameType = GameSettings.GameTypes.gameType2v2;
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
+                HumanSeatsOneAndTwo(s);
             });
             Seat(0).numMedKits = 0;
             Assert.Equal(1, Seat(0).GetAvailableMedKits());
@@ -280,11 +275,7 @@ namespace BatLBlocks.Tests
         [Fact]
         public void Attacks_SwitchGridsSwapsTheSettledCellsAndKeepsEachFallingBlock()
         {
-            NewMatch(s =>
-            {
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
-            });
+            NewMatch(HumanSeatsOneAndTwo);
             TetrisGrid first = Seat(0).grid;
             TetrisGrid second = Seat(1).grid;
             Lay(first, "###.....");
@@ -309,8 +300,7 @@ namespace BatLBlocks.Tests
             NewMatch(s =>
             {
                 s.gameType = GameSettings.GameTypes.gameTypeCoop;
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
+                HumanSeatsOneAndTwo(s);
             });
             Bury(Seat(0));
             Assert.True(Seat(1).grid.gameOver);
@@ -318,8 +308,7 @@ namespace BatLBlocks.Tests
             NewMatch(s =>
             {
                 s.gameType = GameSettings.GameTypes.gameType2v2;
-                s.playerType[0] = 1;
-                s.playerType[1] = 2;
+                HumanSeatsOneAndTwo(s);
                 s.playerType[2] = 3;
             });
             Bury(Seat(0));

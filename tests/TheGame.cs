@@ -126,6 +126,12 @@ namespace BatLBlocks.Tests
             return mainMenu;
         }
 
+        public static void HumanSeatsOneAndTwo(GameSettings settings)
+        {
+            settings.playerType[0] = 1;
+            settings.playerType[1] = 2;
+        }
+
         public static Menu MenuOf(TetrisGameState state)
         {
             return (Menu)typeof(MenuBaseGameState).GetField("Menu", BindingFlags.NonPublic | BindingFlags.Instance)
