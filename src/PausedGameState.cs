@@ -16,8 +16,8 @@ namespace BatLBlocks
         
         public PausedGameState(CombaTris game) : base(game, "")
         {
-            // Blank, disabled item at index 0. Continue and Quit move the selection back here, and
-            // the menu opens on Continue at index 1.
+            // Blank, disabled item at index 0. The menu opens on Continue at index 1, and Continue
+            // and Quit move the selection back there.
             MenuItem menuItem = new MenuItem("");
             menuItem.IsDisabled = true;
             Menu.Items.Add(menuItem);
@@ -40,13 +40,13 @@ namespace BatLBlocks
 
         private void ContinueActivated(object sender, EventArgs e)
         {
-            Menu.SelectItem(0);
+            Menu.SelectItem(1);
             Manager.CurrentState = TetrisGameState.Playing;
         }
 
         private void QuitActivated(object sender, EventArgs e)
         {
-            Menu.SelectItem(0);
+            Menu.SelectItem(1);
 
             ((Manager.GameStates[TetrisGameState.MainMenu]) as MainMenuGameState).Initialize();
             Manager.CurrentState = TetrisGameState.MainMenu;

@@ -228,8 +228,15 @@ namespace BatLBlocks.Tests
         public void Pause_EscapeOpensThePauseMenuAndEscapeResumes()
         {
             NewMatch(s => s.playerType[0] = 1);
+            for (int i = 0; i < 2; i++)
+            {
+                Frame(16, Keys.Escape);
+                Assert.Equal(TetrisGameState.Paused, Manager.CurrentState);
+                // the pause menu opens on Continue
+                Frame(16, Keys.Enter);
+                Assert.Equal(TetrisGameState.Playing, Manager.CurrentState);
+            }
             Frame(16, Keys.Escape);
-            Assert.Equal(TetrisGameState.Paused, Manager.CurrentState);
             Frame(16, Keys.Escape);
             Assert.Equal(TetrisGameState.Playing, Manager.CurrentState);
             Frame(16, Keys.Escape);
