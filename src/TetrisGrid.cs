@@ -253,24 +253,20 @@ namespace BatLBlocks
         }
 
         /// <summary>
-        /// Moves the falling block's cells from one place to another when every new place lies in
-        /// the grid and is free or the block's own.
+        /// Moves the falling block's cells to new places when every one lies in the grid and is free
+        /// or the block's own.
         /// </summary>
-        bool PlaceFloating(List<Point> from, List<Point> to)
+        bool PlaceFloating(List<Point> to)
         {
-            if (from.Count == 0)
+            if (to.Count == 0)
                 return false;
             foreach (Point p in to)
                 if (p.X < 0 || p.X >= GridWidth || p.Y < 0 || p.Y >= GridHeight ||
                     (grid[p.X, p.Y] != BlockTypes.Empty && !floatingGrid[p.X, p.Y]))
                     return false;
 
-            BlockTypes type = grid[from[0].X, from[0].Y];
-            foreach (Point p in from)
-            {
-                grid[p.X, p.Y] = BlockTypes.Empty;
-                floatingGrid[p.X, p.Y] = false;
-            }
+            BlockTypes type;
+            LiftBlock(out type);
             foreach (Point p in to)
             {
                 grid[p.X, p.Y] = type;
@@ -285,7 +281,7 @@ namespace BatLBlocks
             List<Point> to = new List<Point>();
             foreach (Point p in from)
                 to.Add(new Point(p.X + dx, p.Y + dy));
-            if (!PlaceFloating(from, to))
+            if (!PlaceFloating(to))
                 return false;
             currentBlockPos.X += dx;
             currentBlockPos.Y += dy;
@@ -343,7 +339,7 @@ namespace BatLBlocks
             List<Point> to = new List<Point>();
             foreach (Point p in from)
                 to.Add(new Point(newX + maxY - p.Y, newY + p.X - minX));
-            if (!PlaceFloating(from, to))
+            if (!PlaceFloating(to))
                 return false;
             currentBlockPos = new Point(newX, newY);
             return true;
