@@ -176,13 +176,14 @@ namespace BatLBlocks
         }
 
         /// <summary>
-        /// Empties the grid at the size the settings give, and brings in the first block for a
-        /// player who is playing.
+        /// Empties the grid at the size the settings give, starts the preview afresh from this
+        /// round's settings, and brings in the first block for a player who is playing.
         /// </summary>
         public void Restart()
         {
             grid = new BlockTypes[game.gameSettings.gridWidth, game.gameSettings.gridHeight];
             floatingGrid = new bool[game.gameSettings.gridWidth, game.gameSettings.gridHeight];
+            nextBlock = new NextBlock(game, this, nextBlock.nextBlockRect);
             score = 0;
             lines = 0;
             gameOver = false;

@@ -206,6 +206,22 @@ namespace BatLBlocks.Tests
             first.SetNewRandomBlock();
             for (int i = 0; i < 10; i++)
                 Assert.Contains(first.SetNewRandomBlock(), new[] { BlockTypes.RightZ, BlockTypes.LeftZ });
+
+            // a new round of advanced blocks only, after seat 1's Z preview and seat 2's classic or
+            // new one, starts every seat on the same piece of its own Block type
+            Instance.gameSettings.SetBlockTypes(5);
+            Playing.Initialize(true);
+            BlockTypes[] firstPieces = new BlockTypes[2];
+            for (int seat = 0; seat < 2; seat++)
+            {
+                TetrisGrid grid = Seat(seat).grid;
+                for (int x = 0; x < grid.GridWidth; x++)
+                    for (int y = 0; y < grid.GridHeight; y++)
+                        if (grid.floatingGrid[x, y])
+                            firstPieces[seat] = grid.grid[x, y];
+            }
+            Assert.Equal(firstPieces[0], firstPieces[1]);
+            Assert.True(firstPieces[0] == BlockTypes.Line || firstPieces[0] > BlockTypes.LastBasicBlock, "the round started on " + firstPieces[0]);
         }
 
         [Fact]
