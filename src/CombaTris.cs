@@ -186,7 +186,6 @@ namespace BatLBlocks
         protected override void Draw(GameTime gameTime)
         {
             this.graphics.GraphicsDevice.Clear(Color.CornflowerBlue);
-            RelativeSpriteBatch spriteBatch = new RelativeSpriteBatch(graphics.GraphicsDevice);
             SpriteHelper.DrawSprites(width, height, spriteBatch);
             
             base.Draw(gameTime);

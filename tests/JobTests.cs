@@ -1,9 +1,11 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using BatLBlocks.Helpers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static BatLBlocks.Tests.TheGame;
@@ -26,6 +28,14 @@ namespace BatLBlocks.Tests
             Assert.NotEmpty((List<Point>)Private(Manager.GameStates[TetrisGameState.ShowTitleScreen], "positionsList"));
             Frame(16, Keys.Enter);
             Assert.Equal(TetrisGameState.MainMenu, Manager.CurrentState);
+
+            // drawing a frame leaves no new graphics resources behind
+            IList resources = (IList)Private(typeof(GraphicsDevice), Instance.GraphicsDevice, "_resources");
+            Instance.RunOneFrame();
+            int count = resources.Count;
+            for (int i = 0; i < 3; i++)
+                Instance.RunOneFrame();
+            Assert.Equal(count, resources.Count);
         }
 
         [Fact]
