@@ -41,7 +41,7 @@ namespace BatLBlocks
             if (game.gameSettings.useNewBlocks)
             {
                 maxEnum = 17;
-                minEnum = 9;
+                minEnum = 8;
             }
             if (game.gameSettings.useAdvancedBlocks)
             {
@@ -67,7 +67,7 @@ namespace BatLBlocks
                 else if (game.gameSettings.equalChanceForAllBlockTypes)
                 {
                     // The result is minEnum + 1 plus a value drawn against maxEnum - minEnum - 1.
-                    // With new blocks only (min 9, max 17), that is 10 plus a draw against 7; with
+                    // With new blocks only (min 8, max 17), that is 9 plus a draw against 8; with
                     // advanced blocks only (min 17, max 25), 18 plus a draw against 7.
                     returnBlock = (TetrisGrid.BlockTypes)(1 + minEnum + RandomHelper.GetRandomInt(maxEnum - minEnum - 1));
                 }

@@ -193,13 +193,18 @@ namespace BatLBlocks.Tests
                     Instance.gameSettings.equalChanceForAllBlockTypes = equalChance;
                     // the preview was drawn with the last setting
                     first.SetNewRandomBlock();
-                    for (int i = 0; i < 300; i++)
+                    HashSet<int> drawn = new HashSet<int>();
+                    for (int i = 0; i < 1000; i++)
                     {
                         int piece = (int)first.SetNewRandomBlock();
                         int set = piece < 8 ? 0 : piece < 17 ? 1 : 2;
                         Assert.True(piece == (int)BlockTypes.Line || (piece != 0 && piece != 8 && piece != 17 && piece < 25 && sets[step][set]),
                             "block type step " + step + " drew " + piece);
+                        drawn.Add(piece);
                     }
+                    // every piece of the chosen sets comes: 7 classic, 8 new, 7 advanced, and a Line
+                    int pieces = (sets[step][0] ? 7 : 1) + (sets[step][1] ? 8 : 0) + (sets[step][2] ? 7 : 0);
+                    Assert.True(pieces == drawn.Count, "block type step " + step + " drew " + string.Join(",", drawn));
                 }
 
             Seat(0).activeAttacks.Add(new ActiveAttack(BlockTypes.ZVirus));
