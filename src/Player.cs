@@ -94,9 +94,10 @@ namespace BatLBlocks
 
             activeAttacks.Clear();
             isPlaying = true;
-            // Speed starts at 0, a 2500 ms fall interval. elapsedGameMs is not reset, but
-            // speed-ups are measured from lastSpeedIncrease.
+            // Speed starts at 0, a 2500 ms fall interval, and the round's clock and speed-ups
+            // start from zero.
             gameSpeed = 0;
+            elapsedGameMs = 0;
             lastSpeedIncrease = 0;
             overlayText = "";
             grid.nextBlock.currentSharedBlockCount = 0;

@@ -261,6 +261,7 @@ namespace BatLBlocks.Tests
             {
                 s.playerType[0] = 1;
                 s.numRounds = 2;
+                s.msBetweenSpeedUps = 5000;
             });
             Lay(Seat(0).grid, "#.......", "########");
             Seat(0).Update(Time(2500));
@@ -273,6 +274,9 @@ namespace BatLBlocks.Tests
             Assert.Equal(TetrisGameState.Playing, Manager.CurrentState);
             Assert.Equal(0, Seat(0).grid.score);
             Assert.Equal(1, Seat(0).totalLines);
+            // the new round starts at the first speed
+            Frame(16);
+            Assert.Equal(0, Seat(0).gameSpeed);
             Bury(Seat(0));
             FramesWhile(TetrisGameState.Playing, 100, 100);
             Frame(16, Keys.Enter);

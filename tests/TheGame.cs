@@ -109,9 +109,9 @@ namespace BatLBlocks.Tests
             Instance.smoke.EmptyParticleList();
             Playing.Initialize(false);
             Manager.CurrentState = TetrisGameState.Playing;
-            // the round's first frame, which may bring the first fall step
+            // the round's first frame, which brings the first fall step
             foreach (Player player in Playing.playerGrids)
-                player.Update(Time(0));
+                player.Update(Time(16));
             return Playing;
         }
 
