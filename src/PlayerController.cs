@@ -55,7 +55,7 @@ namespace BatLBlocks
                     this.down = Keys.Down;
                     this.drop = Keys.Space;
                     this.rotate = Keys.RightControl;
-                    this.heal = Keys.M;
+                    this.heal = Keys.K;
                     this.changeVictim = Keys.L;
                 break ;
                 case PlayerIndex.Four:
@@ -136,9 +136,9 @@ namespace BatLBlocks
 
         public override TetrisGrid.MoveTypes Update(GameTime gameTime) 
         {
-            // Z forces a drop. Returning here also skips adding this frame's time to
-            // elapsedGameMs.
-            if (Input.KeyboardKeyJustPressed(Keys.Z)) 
+            // F2, a test key like F1 and no seat's own, forces a drop. Returning here also skips
+            // adding this frame's time to elapsedGameMs.
+            if (Input.KeyboardKeyJustPressed(Keys.F2)) 
             {
                 return TetrisGrid.MoveTypes.Drop;
             }

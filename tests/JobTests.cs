@@ -166,6 +166,16 @@ namespace BatLBlocks.Tests
                 Assert.True(Seat(i).grid.gameOver);
                 Assert.NotEqual(Seat(i).grid.GridHeight, Seat(i).grid.GetTopMostFilledRow());
             }
+
+            // Player One's change-victim key leaves the Simple computer's piece where it is
+            NewMatch(s =>
+            {
+                s.playerType[0] = 1;
+                s.playerType[1] = 5;
+            });
+            string cells = FloatingCells(Seat(1).grid);
+            Press(Seat(1), Keys.Z);
+            Assert.Equal(cells, FloatingCells(Seat(1).grid));
         }
 
         [Fact]
@@ -187,6 +197,19 @@ namespace BatLBlocks.Tests
 
             Press(attacker, Keys.Z);
             Assert.Equal(3, attacker.victimNumber);
+
+            // Player Three's heal key heals Player Three and leaves Player Two's victim
+            NewMatch(s =>
+            {
+                HumanSeatsOneAndTwo(s);
+                s.playerType[2] = 3;
+            });
+            object keys = Private(Private(Seat(2), "playerController"), "playerKeys");
+            Keys heal = (Keys)keys.GetType().GetField("heal").GetValue(keys);
+            Press(Seat(1), heal);
+            Assert.Equal(3, Seat(1).victimNumber);
+            Press(Seat(2), heal);
+            Assert.Equal(0, Seat(2).numMedKits);
         }
 
         [Fact]
