@@ -20,18 +20,22 @@ namespace BatLBlocks
         public SpriteHelper backgroundImage;
         public List<Player> playerGrids = new List<Player>();
         /// <summary>
-        /// Game time in seconds when the round timer began. Zero or less means the timer has not
+        /// Play time in seconds when the round timer began. Zero or less means the timer has not
         /// started this round.
         /// </summary>
         private double roundStarted;
         /// <summary>
-        /// Absolute game time for the warning cue. It is set to zero once the cue has played, so
+        /// Game time spent in this state, so time paused is left out.
+        /// </summary>
+        private TimeSpan playTime;
+        /// <summary>
+        /// Absolute play time for the warning cue. It is set to zero once the cue has played, so
         /// the cue plays only once.
         /// </summary>
         private double tenSecondWarningAt;
         private int nextWarningNum = 10;
         /// <summary>
-        /// Absolute game time of the next countdown number. It moves one second ahead after each
+        /// Absolute play time of the next countdown number. It moves one second ahead after each
         /// number is shown.
         /// </summary>
         private double nextWarningAt;
@@ -207,7 +211,9 @@ namespace BatLBlocks
             }
             else
             {
-                
+                // The round timer, the grids and their attack blocks run on play time.
+                playTime += gameTime.ElapsedGameTime;
+                gameTime = new GameTime(playTime, gameTime.ElapsedGameTime);
                 // roundTimerUsed 1 always runs the timer, 2 runs it once one player is left, and 3
                 // once two or fewer are left. The condition is checked every frame, and nothing
                 // below runs on frames where it fails.
@@ -245,7 +251,7 @@ namespace BatLBlocks
                                     this.nextWarningAt = this.tenSecondWarningAt;
                                     SoundManager.PlayCue("10SecondWarning");
                                     this.tenSecondWarningAt = 0;//only happens once
-                                    this.nextWarningNum = 10;//start at 10
+                                    this.nextWarningNum = Math.Min(10, game.gameSettings.roundTimer);//start at 10, or at the round's length
                                     }
                             }                 
                             if (this.nextWarningAt > 0 )

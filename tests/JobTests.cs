@@ -248,9 +248,15 @@ namespace BatLBlocks.Tests
                 s.roundTimer = 20;
             });
             Frame(16);
-            Frame(10000);
+            // time paused does not count
+            Frame(16, Keys.Escape);
+            Frame(30000);
+            Frame(16, Keys.Escape);
+            // a little past the times, which are summed in floating point
+            Frame(10100);
             for (int i = 0; i < 4; i++)
                 Assert.Equal("10", Seat(i).overlayText);
+            Assert.False(Seat(0).grid.gameOver);
             Frame(10000);
             Assert.True(Seat(0).grid.gameOver);
             FramesWhile(TetrisGameState.Playing, 100, 100);
