@@ -186,7 +186,7 @@ namespace BatLBlocks
                 Game.DrawOutlinedText(spriteBatch, spriteFont, "= End game. (Back to main menu) ", new Vector2(500, 660), Color.DarkGoldenrod, Color.Black, 1);
             }
             else
-                Game.DrawOutlinedText(spriteBatch, spriteFont, "= Return to the main menu.", new Vector2(100, 650), Color.DarkGoldenrod, Color.Black, 1);
+                Game.DrawOutlinedText(spriteBatch, spriteFont, "= Return to the main menu.", new Vector2(150, 660), Color.DarkGoldenrod, Color.Black, 1);
 
             spriteBatch.End();
         }
