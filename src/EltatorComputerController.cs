@@ -193,9 +193,9 @@ namespace BatLBlocks
                 // strictly the best. Down is chosen only if none of the checks match.
                 if (bestNRAt > bestLAt && bestNRAt > bestR && bestNRAt > bestRAt)
                     moveToMake = TetrisGrid.MoveTypes.Rotate;
-                else if (bestR >= bestLAt && bestR >= bestNRAt && bestR > bestRAt)
+                else if (bestR >= bestLAt && bestR >= bestNRAt && bestR >= bestRAt)
                     moveToMake = TetrisGrid.MoveTypes.Drop;
-                else if ((bestLAt > bestRAt && bestLAt >= bestNRAt && bestLAt >= bestR))
+                else if ((bestLAt >= bestRAt && bestLAt >= bestNRAt && bestLAt >= bestR))
                     moveToMake = TetrisGrid.MoveTypes.Left;
                 else if (bestRAt >= bestLAt && bestRAt >= bestNRAt && bestRAt >= bestR)
                     moveToMake = TetrisGrid.MoveTypes.Right;
