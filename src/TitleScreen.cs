@@ -86,9 +86,9 @@ namespace BatLBlocks
                 int[,] shape = TetrisGrid.BlockTypeShapesNormal[blockTypeList[i]];
                 Point pos = positionsList[i];
 
-                for (int x = 0; x < shape.GetLength(0); x++)
+                for (int x = 0; x <= shape.GetLength(0); x++)
                 {
-                    for (int y = 0; y < shape.GetLength(1); y++)
+                    for (int y = 0; y <= shape.GetLength(1); y++)
                     {
                         bool CanDraw = false;
                         // Cell (x, y) draws shape[x-1, y-1], so each shape appears shifted one
