@@ -88,12 +88,12 @@ namespace BatLBlocks
                 bool[,] initialBlockLoopFloatingGridBackup = new bool[grid.GridWidth, grid.GridHeight];
                 Point initialBlockLoopPointPosBackup = grid.currentBlockPos;
 
-                int bestLAt = 0;
-                int bestRAt = 0;
-                int bestNRAt = 0;
-                // bestLAt and bestRAt rate only unrotated moves to the left and right; bestR is
-                // the unrotated drop in place, and bestNRAt is the best of all rotated trials.
-                int bestR = 0;
+                int bestLeft = 0;
+                int bestRight = 0;
+                int bestRotated = 0;
+                // bestLeft and bestRight rate only unrotated moves to the left and right; bestDrop
+                // is the unrotated drop in place, and bestRotated is the best of all rotated trials.
+                int bestDrop = 0;
 
                 int scoreForPos = 0;
 
@@ -121,19 +121,19 @@ namespace BatLBlocks
 
                         scoreForPos = GetScoreForCurrentPosition();
                         // Only the unrotated trials can be reached by one left or right move, so
-                        // only they feed bestLAt.
+                        // only they feed bestLeft.
                         if (rLoop == 0)//for the first rotation we're zoomin' left for real
                         {
-                            if (scoreForPos > bestLAt)
+                            if (scoreForPos > bestLeft)
                             {
-                                bestLAt = scoreForPos;
-                                System.Console.WriteLine("Best left X pos: " + grid.currentBlockPos.X + " = " + bestLAt);
+                                bestLeft = scoreForPos;
+                                System.Console.WriteLine("Best left X pos: " + grid.currentBlockPos.X + " = " + bestLeft);
                             }
                         }
-                        else//for the remaining we're just priming bestNRAt
+                        else//for the remaining we're just priming bestRotated
                         {
-                            if (scoreForPos > bestNRAt)
-                                bestNRAt = scoreForPos;
+                            if (scoreForPos > bestRotated)
+                                bestRotated = scoreForPos;
                         }
 
                         //overwrite the grid, and position information with our backups
@@ -156,13 +156,13 @@ namespace BatLBlocks
                         scoreForPos = GetScoreForCurrentPosition();
                         if (rLoop == 0) //for the first rotation we're zoomin' right for real
                         {
-                            if (scoreForPos > bestRAt)
-                                bestRAt = scoreForPos;
+                            if (scoreForPos > bestRight)
+                                bestRight = scoreForPos;
                         }
-                        else//for the remaining we're just priming bestNRAt
+                        else//for the remaining we're just priming bestRotated
                         {
-                            if (scoreForPos > bestNRAt)
-                                bestNRAt = scoreForPos;
+                            if (scoreForPos > bestRotated)
+                                bestRotated = scoreForPos;
                         }
 
                         //overwrite the grid, and position information with our backups
@@ -175,10 +175,10 @@ namespace BatLBlocks
                     //right on top, so drop and see if there's a score
                     grid.MoveBlock(TetrisGrid.MoveTypes.Drop);
                     scoreForPos = GetScoreForCurrentPosition();
-                    if (rLoop == 0)//for the first rotation we're zoomin' right for real
-                        bestR = scoreForPos;
-                    else if (scoreForPos > bestNRAt)//for the remaining we're just priming bestNRAt
-                        bestNRAt = scoreForPos;
+                    if (rLoop == 0)//for the first rotation this is the drop in place
+                        bestDrop = scoreForPos;
+                    else if (scoreForPos > bestRotated)//for the remaining we're just priming bestRotated
+                        bestRotated = scoreForPos;
 
                     //now we need to restore the grid, and position information to original for next rotation
                     RestoreState(gridBackup, floatingGridBackup, pointPosBackup);
@@ -188,16 +188,16 @@ namespace BatLBlocks
                 // move.
                 grid.movingDownWasBlocked = false;
 
-                System.Console.WriteLine("Rot:" + bestNRAt + "L:" + bestLAt + ",R: " + bestRAt + ", drop: " + bestR);
+                System.Console.WriteLine("Rot:" + bestRotated + "L:" + bestLeft + ",R: " + bestRight + ", drop: " + bestDrop);
                 // Ties lean toward drop, then left, then right; rotate wins only when it is
                 // strictly the best. Down is chosen only if none of the checks match.
-                if (bestNRAt > bestLAt && bestNRAt > bestR && bestNRAt > bestRAt)
+                if (bestRotated > bestLeft && bestRotated > bestDrop && bestRotated > bestRight)
                     moveToMake = TetrisGrid.MoveTypes.Rotate;
-                else if (bestR >= bestLAt && bestR >= bestNRAt && bestR >= bestRAt)
+                else if (bestDrop >= bestLeft && bestDrop >= bestRotated && bestDrop >= bestRight)
                     moveToMake = TetrisGrid.MoveTypes.Drop;
-                else if ((bestLAt >= bestRAt && bestLAt >= bestNRAt && bestLAt >= bestR))
+                else if ((bestLeft >= bestRight && bestLeft >= bestRotated && bestLeft >= bestDrop))
                     moveToMake = TetrisGrid.MoveTypes.Left;
-                else if (bestRAt >= bestLAt && bestRAt >= bestNRAt && bestRAt >= bestR)
+                else if (bestRight >= bestLeft && bestRight >= bestRotated && bestRight >= bestDrop)
                     moveToMake = TetrisGrid.MoveTypes.Right;
                 else
                     moveToMake = TetrisGrid.MoveTypes.Down;
