@@ -13,7 +13,7 @@ namespace BatLBlocks
         /// active attack of that type whatever its attacker, start time or duration.
         /// </summary>
         public TetrisGrid.BlockTypes attackType;
-        public GameTime atackStart;
+        public GameTime attackStart;
         public int attackDuration;
         public PlayerIndex attacker;
 

@@ -92,11 +92,11 @@ namespace BatLBlocks
 
             Game.DrawOutlinedText(spriteBatch, spriteFont, "Score", new Vector2(275, 175), Color.Orange, Color.Black, 1);
             Game.DrawOutlinedText(spriteBatch, spriteFont, "Lines", new Vector2(450, 175), Color.DarkOrange, Color.Black, 1);
-            Color col1 = Color.Salmon;
-            Color col2 = Color.DarkSalmon;
+            Color totalScoreColor = Color.Salmon;
+            Color totalLinesColor = Color.DarkSalmon;
 
-            Game.DrawOutlinedText(spriteBatch, spriteFont, "Score", new Vector2(600, 175), col1, Color.Black, 1);
-            Game.DrawOutlinedText(spriteBatch, spriteFont, "Lines", new Vector2(775, 175), col2, Color.Black, 1);
+            Game.DrawOutlinedText(spriteBatch, spriteFont, "Score", new Vector2(600, 175), totalScoreColor, Color.Black, 1);
+            Game.DrawOutlinedText(spriteBatch, spriteFont, "Lines", new Vector2(775, 175), totalLinesColor, Color.Black, 1);
             int score = 0;
             int cum_score = 0;
             int lines = 0;
@@ -118,8 +118,8 @@ namespace BatLBlocks
                     Game.DrawOutlinedText(spriteBatch, spriteFont, score.ToString(), new Vector2(275, heightAdjustment), Color.Orange, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
                     Game.DrawOutlinedText(spriteBatch, spriteFont, lines.ToString(), new Vector2(450, heightAdjustment), Color.DarkOrange, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
 
-                    Game.DrawOutlinedText(spriteBatch, spriteFont, cum_score.ToString(), new Vector2(600, heightAdjustment), col1, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
-                    Game.DrawOutlinedText(spriteBatch, spriteFont, cum_lines.ToString(), new Vector2(775, heightAdjustment), col2, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
+                    Game.DrawOutlinedText(spriteBatch, spriteFont, cum_score.ToString(), new Vector2(600, heightAdjustment), totalScoreColor, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
+                    Game.DrawOutlinedText(spriteBatch, spriteFont, cum_lines.ToString(), new Vector2(775, heightAdjustment), totalLinesColor, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
 
                     heightAdjustment += 20;
                 }
@@ -156,8 +156,8 @@ namespace BatLBlocks
                         Game.DrawOutlinedText(spriteBatch, spriteFont, score.ToString(), new Vector2(275, heightAdjustment), Color.Orange, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
                         Game.DrawOutlinedText(spriteBatch, spriteFont, lines.ToString(), new Vector2(450, heightAdjustment), Color.DarkOrange, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
 
-                        Game.DrawOutlinedText(spriteBatch, spriteFont, cum_score.ToString(), new Vector2(600, heightAdjustment), col1, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
-                        Game.DrawOutlinedText(spriteBatch, spriteFont, cum_lines.ToString(), new Vector2(775, heightAdjustment), col2, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
+                        Game.DrawOutlinedText(spriteBatch, spriteFont, cum_score.ToString(), new Vector2(600, heightAdjustment), totalScoreColor, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
+                        Game.DrawOutlinedText(spriteBatch, spriteFont, cum_lines.ToString(), new Vector2(775, heightAdjustment), totalLinesColor, 0, new Vector2(0, 0), 2.5f, SpriteEffects.None, 0, Color.Black, 1);
                         // Clears the totals so that neither team row carries over into the next
                         // one.
                         score = 0;
@@ -173,8 +173,8 @@ namespace BatLBlocks
                 Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].grid.score.ToString(), new Vector2(275, heightAdjustment), Color.Orange, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
                 Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].grid.lines.ToString(), new Vector2(450, heightAdjustment), Color.DarkOrange, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
 
-                Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].totalScore.ToString(), new Vector2(600, heightAdjustment), col1, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
-                Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].totalLines.ToString(), new Vector2(775, heightAdjustment), col2, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
+                Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].totalScore.ToString(), new Vector2(600, heightAdjustment), totalScoreColor, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
+                Game.DrawOutlinedText(spriteBatch, spriteFont, ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].totalLines.ToString(), new Vector2(775, heightAdjustment), totalLinesColor, 0, new Vector2(0, 0), 1.5f, SpriteEffects.None, 0, Color.Black, 1);
             }
             a_button.Render(new Rectangle(100, 650, 40, 40));
             // Same condition as in Update, so the prompt offers "next round" exactly when A would

@@ -24,13 +24,13 @@ namespace BatLBlocks
             this.game = game;
 
             manager = game.Services.GetService(typeof(GameStateManager)) as GameStateManager;
-            g = game.Services.GetService(typeof(ContentManager)) as ContentManager;
+            contentManager = game.Services.GetService(typeof(ContentManager)) as ContentManager;
             // The service is requested as IGraphicsDeviceService but kept only if it is a
             // GraphicsDeviceManager; otherwise graphics is null and GraphicsDevice throws.
             graphics = game.Services.GetService(typeof(IGraphicsDeviceService)) as GraphicsDeviceManager;
         }
 
-        protected ContentManager g;
+        protected ContentManager contentManager;
         private GraphicsDeviceManager graphics;
         public abstract void Update(GameTime gameTime);
         public abstract void Draw(GameTime gameTime);
@@ -49,7 +49,7 @@ namespace BatLBlocks
         {
             get 
             {
-                return g;
+                return contentManager;
             }
         }
 

@@ -125,7 +125,7 @@ namespace BatLBlocks
             {
                 return TetrisGrid.MoveTypes.ChangeVictim;
             }
-            if (Input.KeyboardKeyJustPressed(playerKeys.rotate) || Input.GamePadleftShoulderJustPressed || Input.GamePadAJustPressed)
+            if (Input.KeyboardKeyJustPressed(playerKeys.rotate) || Input.GamePadLeftShoulderJustPressed || Input.GamePadAJustPressed)
             {
                 return TetrisGrid.MoveTypes.Rotate;
             }

@@ -119,7 +119,7 @@ namespace BatLBlocks.Helpers
             get { return GamePadButtonJustPressed(Buttons.Y); }
         }
 
-        public static bool GamePadleftShoulderJustPressed
+        public static bool GamePadLeftShoulderJustPressed
         {
             get { return GamePadButtonJustPressed(Buttons.LeftShoulder); }
         }

@@ -429,16 +429,16 @@ namespace BatLBlocks
             // that a new one is picked every time more than 5000 ms build up.
             if (elapsedGameMs == -1)
             {
-                PlayingGameState game = (PlayingGameState)Manager.GameStates[TetrisGameState.Playing];
-                game.SelectRandomBackground();
+                PlayingGameState playing = (PlayingGameState)Manager.GameStates[TetrisGameState.Playing];
+                playing.SelectRandomBackground();
             }
 
             elapsedGameMs += gameTime.ElapsedGameTime.Milliseconds;
             if (elapsedGameMs > 5000)
             {
                 elapsedGameMs = 0;
-                PlayingGameState game = (PlayingGameState)Manager.GameStates[TetrisGameState.Playing];
-                game.SelectRandomBackground();
+                PlayingGameState playing = (PlayingGameState)Manager.GameStates[TetrisGameState.Playing];
+                playing.SelectRandomBackground();
             }
 
             // While the trial notice is shown, the menu gets no input; the first Back, Start, A or

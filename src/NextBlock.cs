@@ -201,7 +201,7 @@ namespace BatLBlocks
                     {
                         // Each cell is drawn one pixel smaller than its slot, leaving a gap
                         // between neighbours.
-                        grid.blockDigit.Render(new Rectangle(drawRect.X + (i * totalWidth), drawRect.Y + (j * totalHeight),
+                        grid.blockSprite.Render(new Rectangle(drawRect.X + (i * totalWidth), drawRect.Y + (j * totalHeight),
                             totalWidth - 1, totalHeight - 1), drawColor);
                     }
                 }

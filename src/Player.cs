@@ -154,7 +154,7 @@ namespace BatLBlocks
                     break;
             }
             // The block look is reset because a virus from the last round may have changed it.
-            grid.SetBlockDigit("Block");
+            grid.SetBlockTexture("Block");
 
             grid.Restart();
         }
@@ -508,7 +508,7 @@ namespace BatLBlocks
         {
             ActiveAttack newAttack = new ActiveAttack(attackBlock);
             newAttack.attacker = attacker;
-            newAttack.atackStart = gameTime;
+            newAttack.attackStart = gameTime;
             newAttack.attackDuration = game.gameSettings.activeAttacksLastMS;
 
             if (!activeAttacks.Contains(newAttack))
@@ -520,10 +520,10 @@ namespace BatLBlocks
                         playerController.ReverseKeys();
                         break;
                     case TetrisGrid.BlockTypes.MultiBlocksVirus:
-                        grid.SetBlockDigit("MultiBlocks");
+                        grid.SetBlockTexture("MultiBlocks");
                         break;
                     case TetrisGrid.BlockTypes.CircleVirus:
-                        grid.SetBlockDigit("Circle");
+                        grid.SetBlockTexture("Circle");
                         break;
                     case TetrisGrid.BlockTypes.NoNextBlockVirus:
                         //No immediate affect, just entry.
@@ -554,10 +554,10 @@ namespace BatLBlocks
                             playerController.ReverseKeys();
                             break;
                         case TetrisGrid.BlockTypes.MultiBlocksVirus:
-                            grid.SetBlockDigit("Block");
+                            grid.SetBlockTexture("Block");
                             break;
                         case TetrisGrid.BlockTypes.CircleVirus:
-                            grid.SetBlockDigit("Block");
+                            grid.SetBlockTexture("Block");
                             break;
                         default:
                             //Heal doesn't do anything to others for now.

@@ -130,54 +130,54 @@ namespace BatLBlocks
 
         public void SelectRandomBackground()
         {
-            // Each result from 0 to 14 loads its texture through g on every call. Any other result
-            // leaves no backdrop, and Draw skips it.
+            // Each result from 0 to 14 loads its texture through contentManager on every call. Any
+            // other result leaves no backdrop, and Draw skips it.
             switch (RandomHelper.GetRandomInt(15))
             {
                 case (0):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Bluffs"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Bluffs"), null);
                     break;
                     case (1):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Boat"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Boat"), null);
                     break;
                     case (2):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Camas"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Camas"), null);
                     break;
                     case (3):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Catepiller"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Catepiller"), null);
                     break;
                     case (4):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Cliffs"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Cliffs"), null);
                     break;
                     case (5):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Flowers"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Flowers"), null);
                     break;
                     case (6):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Building"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Building"), null);
                     break;
                     case (7):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\River"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\River"), null);
                     break;
                     case (8):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Bark"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Bark"), null);
                     break;
                     case (9):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\JellyFish"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\JellyFish"), null);
                     break;
                     case (10):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Sunflower"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Sunflower"), null);
                     break;
                     case (11):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Rose"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Rose"), null);
                     break;
                     case (12):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Snow"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Snow"), null);
                     break;
                     case (13):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Sunset"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Sunset"), null);
                     break;
                     case (14):
-                    backgroundImage = new SpriteHelper(g.Load<Texture2D>("JBackgrounds\\Vancouver"), null);
+                    backgroundImage = new SpriteHelper(contentManager.Load<Texture2D>("JBackgrounds\\Vancouver"), null);
                     break;
                 default :
                     backgroundImage = null;
@@ -299,18 +299,18 @@ namespace BatLBlocks
 
                 }
                 // Switch gamestates if all players are out of the game
-                bool newState = false;
+                bool anyonePlaying = false;
                 // Every player is updated before the check, so a player who drops out this frame
                 // is counted at once.
                 foreach (Player p in this.playerGrids) {
                     p.Update(gameTime);
                     if (p.isPlaying) {
-                        newState = true;
+                        anyonePlaying = true;
                     }
                 }
                 // The switch waits until no one is playing and the explosion and smoke particles
                 // have finished.
-                if (!newState && !this.game.explosion.ActiveParticles() && !this.game.smoke.ActiveParticles()) {
+                if (!anyonePlaying && !this.game.explosion.ActiveParticles() && !this.game.smoke.ActiveParticles()) {
                     this.game.smokePlume.EmptyParticleList();
                     Manager.CurrentState = TetrisGameState.BetweenRounds;
                 }

@@ -136,7 +136,7 @@ namespace BatLBlocks
         /// </summary>
         public Rectangle gridRect;
         public NextBlock nextBlock;
-        public SpriteHelper blockDigit;
+        public SpriteHelper blockSprite;
         /// <summary>
         /// The icon of every attack block number from LastAdvancedBlock (25) to 46.
         /// </summary>
@@ -165,14 +165,14 @@ namespace BatLBlocks
             gridRect = new Rectangle(20 + 256 * (int)player.playerIndex, 150, 216, 500);
             nextBlock = new NextBlock(game, this, new Rectangle(gridRect.X, gridRect.Y - 120, 100, 100));
 
-            SetBlockDigit("Block");
+            SetBlockTexture("Block");
             for (int i = 0; i < attackBlocks.Length; i++)
                 attackBlocks[i] = new SpriteHelper(game.Content.Load<Texture2D>("Attack Blocks\\Attack" + (i + 25)));
         }
 
-        public void SetBlockDigit(string textureName)
+        public void SetBlockTexture(string textureName)
         {
-            blockDigit = new SpriteHelper(game.Content.Load<Texture2D>(textureName));
+            blockSprite = new SpriteHelper(game.Content.Load<Texture2D>(textureName));
         }
 
         /// <summary>
@@ -681,7 +681,7 @@ namespace BatLBlocks
                     if (IsAttack(type))
                         attackBlocks[(int)type - (int)BlockTypes.LastAdvancedBlock].Render(cell);
                     else
-                        blockDigit.Render(cell, BlockColor[(int)type]);
+                        blockSprite.Render(cell, BlockColor[(int)type]);
                 }
             nextBlock.Draw(spriteBatch);
         }

@@ -95,7 +95,7 @@ namespace BatLBlocks
                         // cell right and down from pos.
                         CanDraw = (x > 0 && y > 0 && x - 1 < shape.GetLength(0) && y - 1 < shape.GetLength(1) && shape[x-1, y - 1] != 0);
                         if (CanDraw)
-                            grid.blockDigit.Render(new Rectangle(pos.X + x * horizSpace, pos.Y + y * vertSpace, horizSpace - 1, vertSpace - 1), TetrisGrid.BlockColor[blockTypeList[i]]);
+                            grid.blockSprite.Render(new Rectangle(pos.X + x * horizSpace, pos.Y + y * vertSpace, horizSpace - 1, vertSpace - 1), TetrisGrid.BlockColor[blockTypeList[i]]);
 
                     }
                 }
