@@ -134,7 +134,7 @@ namespace BatLBlocks
             // to SpriteHelper.
             Viewport viewport = this.graphics.GraphicsDevice.Viewport;
             width = viewport.Width;
-            height = this.graphics.GraphicsDevice.Viewport.Height;
+            height = viewport.Height;
         }
 
         /// <summary>

@@ -60,14 +60,12 @@ namespace BatLBlocks
             int msDiff = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             elapsedGameMs += msDiff;
 
-            KeyboardState keyboardState = Input.Keyboard;
-            if (keyboardState.IsKeyDown(playerKeys.left) || Input.GamePadLeftPressed)
+            if (Input.Keyboard.IsKeyDown(playerKeys.left) || Input.GamePadLeftPressed)
                 pressedLeftMs += msDiff;
             else
                 pressedLeftMs = 0;
 
-            keyboardState = Input.Keyboard;
-            if (keyboardState.IsKeyDown(playerKeys.right) || Input.GamePadRightPressed)
+            if (Input.Keyboard.IsKeyDown(playerKeys.right) || Input.GamePadRightPressed)
                 pressedRightMs += msDiff;
             else
                 pressedRightMs = 0;
@@ -157,14 +155,12 @@ namespace BatLBlocks
             int msDiff = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             elapsedGameMsRightStick += msDiff;
 
-            KeyboardState keyboardState = Input.Keyboard;
-            if (keyboardState.IsKeyDown(playerKeys.dualLeft) || Input.GamePadRightStickLeftPressed)
+            if (Input.Keyboard.IsKeyDown(playerKeys.dualLeft) || Input.GamePadRightStickLeftPressed)
                 pressedLeftMsRightStick += msDiff;
             else
                 pressedLeftMsRightStick = 0;
 
-            keyboardState = Input.Keyboard;
-            if (keyboardState.IsKeyDown(playerKeys.dualRight) || Input.GamePadRightStickRightPressed)
+            if (Input.Keyboard.IsKeyDown(playerKeys.dualRight) || Input.GamePadRightStickRightPressed)
                 pressedRightMsRightStick += msDiff;
             else
                 pressedRightMsRightStick = 0;

@@ -231,7 +231,7 @@ namespace BatLBlocks
 
             // Stepping left from None gives -1, which the loop leaves alone; clamping back to 0
             // keeps the value a valid index into aiNames.
-            game.gameSettings.playerType[p_index] = (int)MathHelper.Max(game.gameSettings.playerType[p_index], 0);
+            game.gameSettings.playerType[p_index] = MathHelper.Max(game.gameSettings.playerType[p_index], 0);
 
             bool found = false;
 
@@ -282,9 +282,9 @@ namespace BatLBlocks
 
             // Clamping to the last aiNames index makes Right on the last computer type a no-op
             // instead of running off the array.
-            game.gameSettings.playerType[p_index] = (int)MathHelper.Min(game.gameSettings.playerType[p_index], aiNames.GetLength(0) - 1);
+            game.gameSettings.playerType[p_index] = MathHelper.Min(game.gameSettings.playerType[p_index], aiNames.GetLength(0) - 1);
 
-            bool found = false; ;
+            bool found = false;
             for (int i = 0; i < Gamer.SignedInGamers.Count; ++i)
             {
                 if ((int)Gamer.SignedInGamers[i].PlayerIndex + 1 == game.gameSettings.playerType[p_index])
@@ -376,7 +376,7 @@ namespace BatLBlocks
         {
             // blockTypes is clamped to 0..5 and then SetBlockTypes turns it into the
             // classic/new/advanced flags that CurrentBlockTypeString reads back.
-            game.gameSettings.blockTypes = (int)MathHelper.Min(game.gameSettings.blockTypes + 1, 5);
+            game.gameSettings.blockTypes = MathHelper.Min(game.gameSettings.blockTypes + 1, 5);
 
             game.gameSettings.SetBlockTypes(game.gameSettings.blockTypes);
 
@@ -386,7 +386,7 @@ namespace BatLBlocks
 
         private void BlockTypeLeft(object sender, EventArgs e)
         {
-            game.gameSettings.blockTypes = (int)MathHelper.Max(game.gameSettings.blockTypes - 1, 0);
+            game.gameSettings.blockTypes = MathHelper.Max(game.gameSettings.blockTypes - 1, 0);
 
             game.gameSettings.SetBlockTypes(game.gameSettings.blockTypes);
 

@@ -66,10 +66,9 @@ namespace BatLBlocks
             for (int i = 0; i < Items.Count; i++)
             {
                 MenuItem item = Items[i];
-                Vector2 position = font.MeasureString(item.Name);
                 // Each item is centered horizontally. The first item's top sits at one third of
                 // the viewport height.
-                position = new Vector2(spriteBatch.GraphicsDevice.Viewport.Width / 2, spriteBatch.GraphicsDevice.Viewport.Height / 3);
+                Vector2 position = new Vector2(spriteBatch.GraphicsDevice.Viewport.Width / 2, spriteBatch.GraphicsDevice.Viewport.Height / 3);
                 position -= font.MeasureString(item.Name) * 0.5f;
                 // Rows are spaced at 1.1 times the item's own measured height.
                 position.Y += i * (font.MeasureString(item.Name).Y * 1.1f);

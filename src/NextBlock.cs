@@ -192,11 +192,7 @@ namespace BatLBlocks
                             shape[i - 1, j - 1] != 0;
                     }
                     
-                    Color drawColor = new Color(
-                        TetrisGrid.BlockColor[drawPiece ? (int)nextBlockType : 0].R,
-                        TetrisGrid.BlockColor[drawPiece ? (int)nextBlockType : 0].G,
-                        TetrisGrid.BlockColor[drawPiece ? (int)nextBlockType : 0].B,
-                        TetrisGrid.BlockColor[drawPiece ? (int)nextBlockType : 0].A);
+                    Color drawColor = TetrisGrid.BlockColor[drawPiece ? (int)nextBlockType : 0];
                     if (drawPiece)
                     {
                         // Each cell is drawn one pixel smaller than its slot, leaving a gap

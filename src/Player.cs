@@ -171,8 +171,7 @@ namespace BatLBlocks
                 return;
 
             int preElapsed = elapsedGameMs;
-            int ElapsedMs = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-            elapsedGameMs += ElapsedMs;
+            elapsedGameMs += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             grid.Update(gameTime);
 
             // Fall interval shrinks as speed rises: speed 0 gives 2500 ms, speed 4 gives 500 ms. A
@@ -247,7 +246,7 @@ namespace BatLBlocks
                 // below zero.
                 if (activeAttacks.Contains(new ActiveAttack(TetrisGrid.BlockTypes.MinusForRotate)))
                 {
-                    grid.score = (int)MathHelper.Max(grid.score - 1, 0);
+                    grid.score = MathHelper.Max(grid.score - 1, 0);
                 }
                 grid.RotateBlock();
             }
@@ -264,7 +263,7 @@ namespace BatLBlocks
                     // players act on the same board.
                     if (game.gameSettings.gameType == GameSettings.GameTypes.gameTypeTwoGrids)
                     {
-                        ((Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).playerGrids[partner2v2] as Player).HealActiveAttacks();
+                        (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).playerGrids[partner2v2].HealActiveAttacks();
                     }
                 }
             }
@@ -568,7 +567,7 @@ namespace BatLBlocks
             }
             else
             {
-                gameSpeed = (int)MathHelper.Max(gameSpeed - 3, 0);
+                gameSpeed = MathHelper.Max(gameSpeed - 3, 0);
 
                 grid.ClearBottomRows(game.gameSettings.healClearsNumLines);
             }
@@ -605,7 +604,7 @@ namespace BatLBlocks
                     break;
                 case TetrisGrid.BlockTypes.SlowDown:
                     SoundManager.PlayCue("power_down_7");
-                    gameSpeed = (int)MathHelper.Max(gameSpeed - 3, 0);
+                    gameSpeed = MathHelper.Max(gameSpeed - 3, 0);
                     break;
             }
 

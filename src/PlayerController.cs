@@ -142,8 +142,7 @@ namespace BatLBlocks
             {
                 return TetrisGrid.MoveTypes.Drop;
             }
-            int timeSinceLastDecision = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
-            this.elapsedGameMs = this.elapsedGameMs + timeSinceLastDecision;
+            this.elapsedGameMs += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             TetrisGrid.MoveTypes move = TetrisGrid.MoveTypes.None;
             if(elapsedGameMs > nextAIDecision) 
             {

@@ -49,14 +49,10 @@ namespace BatLBlocks
         {
             this.game = parentGame;
             this.spriteBatch = new RelativeSpriteBatch(this.GraphicsDevice);
-            Player p = new Player(this.game, PlayerIndex.One);
-            this.playerGrids.Add(p);
-            p = new Player(this.game, PlayerIndex.Two);
-            this.playerGrids.Add(p);
-            p = new Player(this.game, PlayerIndex.Three);
-            this.playerGrids.Add(p);
-            p = new Player(this.game, PlayerIndex.Four);
-            this.playerGrids.Add(p);
+            this.playerGrids.Add(new Player(this.game, PlayerIndex.One));
+            this.playerGrids.Add(new Player(this.game, PlayerIndex.Two));
+            this.playerGrids.Add(new Player(this.game, PlayerIndex.Three));
+            this.playerGrids.Add(new Player(this.game, PlayerIndex.Four));
         }
 
 

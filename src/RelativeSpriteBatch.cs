@@ -33,7 +33,7 @@ namespace BatLBlocks {
             scale = viewport.Height / (float)fullHeight;
             // The offset is negative when the viewport is narrower than 4:3, so the sides of the
             // canvas are cut off.
-            offset = (int)(((float)GraphicsDevice.Viewport.Width - (float)fullWidth * scale) / 2f);
+            offset = (int)((viewport.Width - fullWidth * scale) / 2f);
         }
 
         public void Draw(Texture2D texture, Vector2 position, Color color)
@@ -55,8 +55,8 @@ namespace BatLBlocks {
         /// </summary>
         public void Draw(Texture2D texture, Rectangle position, Rectangle? source, Color color)
         {
-            float xScale = (float)position.Width / (float)texture.Width;
-            float yScale = (float)position.Height / (float)texture.Height;
+            float xScale = (float)position.Width / texture.Width;
+            float yScale = (float)position.Height / texture.Height;
 
             base.Draw(texture, new Vector2((int)(position.X * scale + offset), (int)(position.Y * scale)),
                       source, color, 0, Vector2.Zero, new Vector2(scale * xScale, scale * yScale), SpriteEffects.None, 0);

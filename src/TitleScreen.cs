@@ -90,11 +90,10 @@ namespace BatLBlocks
                 {
                     for (int y = 0; y <= shape.GetLength(1); y++)
                     {
-                        bool CanDraw = false;
                         // Cell (x, y) draws shape[x-1, y-1], so each shape appears shifted one
                         // cell right and down from pos.
-                        CanDraw = (x > 0 && y > 0 && x - 1 < shape.GetLength(0) && y - 1 < shape.GetLength(1) && shape[x-1, y - 1] != 0);
-                        if (CanDraw)
+                        bool canDraw = (x > 0 && y > 0 && x - 1 < shape.GetLength(0) && y - 1 < shape.GetLength(1) && shape[x-1, y - 1] != 0);
+                        if (canDraw)
                             grid.blockSprite.Render(new Rectangle(pos.X + x * horizSpace, pos.Y + y * vertSpace, horizSpace - 1, vertSpace - 1), TetrisGrid.BlockColor[blockTypeList[i]]);
 
                     }
