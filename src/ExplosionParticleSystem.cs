@@ -40,7 +40,7 @@ namespace BatLBlocks {
             spriteBlendMode = Microsoft.Xna.Framework.Graphics.SpriteBlendMode.Additive;
 
             // draw particles after sprites
-            DrawOrder = 200;
+            DrawOrder = AdditiveDrawOrder;
         }
 
         protected override void InitializeParticle(Particle p, Microsoft.Xna.Framework.Vector2 where)

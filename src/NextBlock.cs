@@ -35,17 +35,17 @@ namespace BatLBlocks
 
         private TetrisGrid.BlockTypes RandomBlock()
         {
-            int maxEnum = 8;
+            int maxEnum = (int)TetrisGrid.BlockTypes.LastClassicBlock;
             // With advanced blocks only, the draw starts after LastBasicBlock.
-            int minEnum = 17;
+            int minEnum = (int)TetrisGrid.BlockTypes.LastBasicBlock;
             if (game.gameSettings.useNewBlocks)
             {
-                maxEnum = 17;
-                minEnum = 8;
+                maxEnum = (int)TetrisGrid.BlockTypes.LastBasicBlock;
+                minEnum = (int)TetrisGrid.BlockTypes.LastClassicBlock;
             }
             if (game.gameSettings.useAdvancedBlocks)
             {
-                maxEnum = 25;
+                maxEnum = (int)TetrisGrid.BlockTypes.LastAdvancedBlock;
             }
             if (game.gameSettings.useClassicBlocks)
             {
@@ -78,7 +78,7 @@ namespace BatLBlocks
                     {
                         // Classic pieces take half of the draws, or every draw when no other set
                         // has raised maxEnum above 8. The piece is 1 plus a draw against 7.
-                        if (randInt < 50 || maxEnum == 8)
+                        if (randInt < 50 || maxEnum == (int)TetrisGrid.BlockTypes.LastClassicBlock)
                         {
                             returnBlock = (TetrisGrid.BlockTypes)(1 + RandomHelper.GetRandomInt(7));
                             // continue goes back to the loop test, so a marker or Empty result is
@@ -90,18 +90,18 @@ namespace BatLBlocks
                     {
                         // Reached only when the classic branch did not pick. The piece is 8 plus a
                         // draw against 9.
-                        if (randInt < 80 || maxEnum <= 17)
+                        if (randInt < 80 || maxEnum <= (int)TetrisGrid.BlockTypes.LastBasicBlock)
                         {
-                            returnBlock = (TetrisGrid.BlockTypes)(1 + RandomHelper.GetRandomInt(9) + 8 - 1);
+                            returnBlock = (TetrisGrid.BlockTypes)(1 + RandomHelper.GetRandomInt(9) + (int)TetrisGrid.BlockTypes.LastClassicBlock - 1);
                             continue;
                         }
                     }
                     if (game.gameSettings.useAdvancedBlocks)
                     {
-                        if (randInt < 100 || maxEnum <= 25)
+                        if (randInt < 100 || maxEnum <= (int)TetrisGrid.BlockTypes.LastAdvancedBlock)
                         {
                             // The piece is 17 plus a draw against 8.
-                            returnBlock = (TetrisGrid.BlockTypes)(1 + RandomHelper.GetRandomInt(8) + 17 - 1);
+                            returnBlock = (TetrisGrid.BlockTypes)(1 + RandomHelper.GetRandomInt(8) + (int)TetrisGrid.BlockTypes.LastBasicBlock - 1);
                             continue;
                         }
                     }

@@ -192,10 +192,11 @@ namespace BatLBlocks
                 if (game.gameSettings.useAttacks && RandomHelper.GetRandomInt(30) == 0)
                 {
                     TetrisGrid.BlockTypes block;
-                    // Picks one of 22 attack block types, offset by 25 into the attack range of
-                    // BlockTypes; the same offset indexes grid.attackBlocks when drawing.
-                    block = (TetrisGrid.BlockTypes)(RandomHelper.GetRandomInt(22));
-                    block = block + 25;
+                    // Picks one of the attack block types, one for each icon in grid.attackBlocks,
+                    // offset by LastAdvancedBlock into the attack range of BlockTypes; the same
+                    // offset indexes grid.attackBlocks when drawing.
+                    block = (TetrisGrid.BlockTypes)RandomHelper.GetRandomInt(grid.attackBlocks.Length);
+                    block = block + (int)TetrisGrid.BlockTypes.LastAdvancedBlock;
                     grid.AddAttackBlock(gameTime, block);
                 }
 
@@ -586,8 +587,8 @@ namespace BatLBlocks
                 Victim = (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).playerGrids[victimNumber - 1];
             if (Victim != null)
             {
-                if (Victim.isPlaying && (int)attackBlock > 25
-                    && (int)attackBlock < 36)
+                if (Victim.isPlaying && attackBlock > TetrisGrid.BlockTypes.LastAdvancedBlock
+                    && attackBlock < TetrisGrid.BlockTypes.ClearVirus)
                 {
                     Victim.AddActiveAttack(playerIndex, attackBlock, gameTime);
                 }
@@ -732,9 +733,9 @@ namespace BatLBlocks
             int i = 0;
             foreach (ActiveAttack aa in activeAttacks)
             {
-                // Undoes the +25 offset to index the attack icons. Icons sit in a row of 40-pixel
-                // cells under the grid.
-                int ai = (int)aa.attackType - 25;
+                // Undoes the LastAdvancedBlock offset to index the attack icons. Icons sit in a row
+                // of 40-pixel cells under the grid.
+                int ai = (int)aa.attackType - (int)TetrisGrid.BlockTypes.LastAdvancedBlock;
                 grid.attackBlocks[ai].Render(new Rectangle(grid.gridRect.X + 40*i, grid.gridRect.Bottom + 5, 40, 40), Color.White);
                 i++;
             }

@@ -49,7 +49,7 @@ namespace BatLBlocks {
             spriteBlendMode = SpriteBlendMode.AlphaBlend;
 
             // draw particles after sprites
-            DrawOrder = 100;
+            DrawOrder = AlphaBlendDrawOrder;
         }
 
         /// <summary>

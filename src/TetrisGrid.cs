@@ -167,7 +167,7 @@ namespace BatLBlocks
 
             SetBlockTexture("Block");
             for (int i = 0; i < attackBlocks.Length; i++)
-                attackBlocks[i] = new SpriteHelper(game.Content.Load<Texture2D>("Attack Blocks\\Attack" + (i + 25)));
+                attackBlocks[i] = new SpriteHelper(game.Content.Load<Texture2D>("Attack Blocks\\Attack" + (i + (int)BlockTypes.LastAdvancedBlock)));
         }
 
         public void SetBlockTexture(string textureName)
