@@ -79,11 +79,11 @@ namespace BatLBlocks
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             if (((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage != null)
-                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
 
             int borderAmount = 50;
             // Box with a 50-pixel margin on each side of the 1024x768 screen, giving 924x668.
-            backgroundBox.Render(new Rectangle(borderAmount, borderAmount, 1024 - (borderAmount*2), 768 - (borderAmount*2)), Color.White);
+            backgroundBox.Render(new Rectangle(borderAmount, borderAmount, RelativeSpriteBatch.fullWidth - (borderAmount*2), RelativeSpriteBatch.fullHeight - (borderAmount*2)), Color.White);
 
             Game.DrawOutlinedText(spriteBatch, spriteFont, "Round " + (currentRound + 1) + " of " + numRounds, new Vector2(100, 100), Color.White, Color.Black, 1);
             
@@ -104,7 +104,7 @@ namespace BatLBlocks
             int heightAdjustment = 175;
             // Sums all four grids into one running total. The coop row is drawn only at i == 3,
             // once every grid has been added, and sits above the per-player rows.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CombaTris.maxNumPlayers; i++)
             {
                 score += ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].grid.score;
                 cum_score += ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).playerGrids[i].totalScore;
@@ -124,7 +124,7 @@ namespace BatLBlocks
                     heightAdjustment += 20;
                 }
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < CombaTris.maxNumPlayers; i++)
             {  
                 heightAdjustment += 50;
 

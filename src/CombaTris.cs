@@ -80,8 +80,8 @@ namespace BatLBlocks
             smokePlume = new SmokePlumeParticleSystem(this, 9);
             Components.Add(smokePlume);
 
-            // The back buffer is fixed at 1024x768 windowed. The paused screen draws with
-            // hard-coded 1024x768 coordinates, so a size change must be carried there too.
+            // The back buffer is fixed at 1024x768 windowed, the size of the canvas that
+            // RelativeSpriteBatch draws on.
             graphics.PreferredBackBufferWidth = 1024;
             graphics.PreferredBackBufferHeight = 768;
             graphics.IsFullScreen = false;

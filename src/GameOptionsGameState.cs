@@ -308,7 +308,7 @@ namespace BatLBlocks
                     .backgroundImage != null)
             {
                 (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState)
-                    .backgroundImage.Render(new Rectangle(0,0,1024,768), Color.White);
+                    .backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
             }
             //draw a background box
             backgroundBox.Render(new Rectangle(100, 210, 850, 480), Color.White);

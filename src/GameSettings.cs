@@ -162,7 +162,7 @@ namespace BatLBlocks
         /// <summary>
         /// One entry per player, four at most.
         /// </summary>
-        public int[] playerType = new int[4];
+        public int[] playerType = new int[CombaTris.maxNumPlayers];
 
         public void InitGameType(int mode)
         {

@@ -109,7 +109,7 @@ namespace BatLBlocks
             // The Playing state's background is reused here, so the Playing state must already be
             // registered.
             if (((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage != null)
-                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
 
             backgroundBox.Render(new Rectangle(300, 210, 450, 280), Color.White);
             this.spriteBatch.End();

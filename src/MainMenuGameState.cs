@@ -12,7 +12,7 @@ namespace BatLBlocks
 {
     public class MainMenuGameState : MenuBaseGameState
     {
-        MenuItem[] playerItem = new MenuItem[4];
+        MenuItem[] playerItem = new MenuItem[CombaTris.maxNumPlayers];
         MenuItem gameTypeItem;
         int gameType;
         string[] aiNames = { "None", "Gamepad 1", "Gamepad 2", "Gamepad 3", "Gamepad 4", "Computer (Simple)", "Computer (Medium)", "Computer (Smart)" };
@@ -80,7 +80,7 @@ namespace BatLBlocks
             Menu.Items.Add(gameTypeItem);
 
 
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < CombaTris.maxNumPlayers; ++i)
             {
                 // The name set here is replaced on the next line; the player items must exist
                 // before UpdateDualControllerMenu and UpdatePlayStateWhenNoPlayersSet run below.
@@ -478,11 +478,11 @@ namespace BatLBlocks
             // The background belongs to the playing state and may not be picked yet on the first
             // frame, so it is only drawn when set.
             if (((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage != null)
-                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0,0,1024,768), Color.White);
+                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
 
             if (Guide.IsTrialMode && !trialScreenDone)
             {
-                trialImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                trialImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
             }
             else
             { 

@@ -109,7 +109,7 @@ namespace BatLBlocks
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
             if (backgroundImage != null)
             {
-                backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
             }
             // Centres the title on x and on y = 100; a 200 by 30 title in a 1024-wide viewport
             // starts at (412, 85).

@@ -81,12 +81,12 @@ namespace BatLBlocks
             // The playing state may have no background image, so it is drawn only when present.
             if ((Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).backgroundImage != null)
             {
-                (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).backgroundImage.Render(new Rectangle(0,0,1024,768),Color.White);
+                (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight),Color.White);
             }
             int margin = 300;
             // Width is 1024 - 2 * 300 = 424, and with left at 300 the box is centered: 300 + 424 +
             // 300 = 1024.
-            backgroundBox.Render(new Rectangle(300, 100, 1024 - margin * 2, 468), Color.White);
+            backgroundBox.Render(new Rectangle(300, 100, RelativeSpriteBatch.fullWidth - margin * 2, 468), Color.White);
             spriteBatch.DrawString(font, "Paused", new Vector2(482, 200), Color.White);
             spriteBatch.End();
 

@@ -343,7 +343,7 @@ namespace BatLBlocks
                 // their next Update.
                 if (game.gameSettings.gameType == GameSettings.GameTypes.gameTypeCoop && game.gameSettings.endGameWhenAnyoneInCoopDies)
                 {
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < CombaTris.maxNumPlayers; i++)
                         (Manager.GameStates[TetrisGameState.Playing] as PlayingGameState).playerGrids[i].grid.gameOver = true;
                 }
                 
@@ -409,7 +409,7 @@ namespace BatLBlocks
                         || !game.gameSettings.AllowNoneVictim)
                     {
                         defaultVictim = (int)playerIndex + 2;
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < CombaTris.maxNumPlayers; i++)
                         {
                             if (defaultVictim >= 5)
                                 defaultVictim = 1;

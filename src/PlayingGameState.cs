@@ -257,7 +257,7 @@ namespace BatLBlocks
                                     // Each number goes to all four grids. In the 60 s example, 10
                                     // shows at 150 s, 1 at 159 s, and 0 at 160 s, the frame the
                                     // round ends.
-                                    for (int p = 0; p < 4; p++)
+                                    for (int p = 0; p < CombaTris.maxNumPlayers; p++)
                                     {
                                         playerGrids[p].overlayText = nextWarningNum.ToString();
                                         playerGrids[p].overlayTextScale = 1;
@@ -269,7 +269,7 @@ namespace BatLBlocks
                             }
                             if (this.nextWarningAt > 0)
                             {
-                                for (int i = 0; i < 4; i++)
+                                for (int i = 0; i < CombaTris.maxNumPlayers; i++)
                                 {
                                     // The text grows as the next number approaches, at 400 divided
                                     // by the milliseconds left. With 1000 ms left the scale is
@@ -323,7 +323,7 @@ namespace BatLBlocks
             {
                 // The backdrop is stretched to a fixed 1024 by 768 rectangle and drawn before the
                 // grids, so they render on top.
-                this.backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                this.backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
             }
             foreach(Player p in this.playerGrids)
             {

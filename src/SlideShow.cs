@@ -82,11 +82,11 @@ namespace BatLBlocks
 
             if (((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage != null)
             {
-                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                ((PlayingGameState)Manager.GameStates[TetrisGameState.Playing]).backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
             }
             var image = slideList[currentSlideNum];
             if (image != null)
-                image.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                image.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
         }
     }
 

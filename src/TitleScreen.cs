@@ -64,8 +64,8 @@ namespace BatLBlocks
                     blockTypeList.Add(blockType);
 
                     Point pos = new Point();
-                    pos.X = RandomHelper.GetRandomInt(1024);
-                    pos.Y = RandomHelper.GetRandomInt(768);
+                    pos.X = RandomHelper.GetRandomInt(RelativeSpriteBatch.fullWidth);
+                    pos.Y = RandomHelper.GetRandomInt(RelativeSpriteBatch.fullHeight);
 
                     positionsList.Add(pos);
                 }
@@ -75,7 +75,7 @@ namespace BatLBlocks
         public override void Draw(GameTime gameTime)
         {
             if (backgroundImage != null)
-                backgroundImage.Render(new Rectangle(0, 0, 1024, 768), Color.White);
+                backgroundImage.Render(new Rectangle(0, 0, RelativeSpriteBatch.fullWidth, RelativeSpriteBatch.fullHeight), Color.White);
 
             // Each block cell is 20 pixels square with a 1-pixel gap.
             int vertSpace = 20;
