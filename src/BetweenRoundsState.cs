@@ -10,15 +10,12 @@ using BatLBlocks.Helpers;
 namespace BatLBlocks
 {
     /// <summary>
-    /// This is a game component that implements IUpdateable.
+    /// Screen shown after each round, listing this round's and the cumulative score and lines
+    /// per player. In 2v2 and two-grid games it adds team rows, and in coop it adds a combined
+    /// row.
     /// </summary>
     public class BetweenRoundsState : GameState
     {
-        /// <summary>
-        /// Screen shown after each round, listing this round's and the cumulative score and lines
-        /// per player. In 2v2 and two-grid games it adds team rows, and in coop it adds a combined
-        /// row.
-        /// </summary>
         RelativeSpriteBatch spriteBatch;
         SpriteFont spriteFont;
         SpriteHelper backgroundBox;

@@ -31,12 +31,12 @@ namespace BatLBlocks
         public bool keepMedKitsBetweenRounds = false;
 
         /// <summary>
-        /// NOT IMPLEMENTED: Do all users get the same starting blocks?
+        /// Do all users get the same starting blocks?
         /// </summary>
         public bool blocksAreSameForAllUsers = true;
 
         /// <summary>
-        /// NOT IMPLEMENTED: Should these all be the same distrbution?
+        /// Should these all be the same distribution?
         /// </summary>
         public bool equalChanceForAllBlockTypes = true;
 

@@ -13,7 +13,7 @@ using static BatLBlocks.Tests.TheGame;
 namespace BatLBlocks.Tests
 {
     /// <summary>
-    /// One test for each job the game offers (shared/JOBS.md), in its order.
+    /// One test for each job the game offers, in its order.
     /// </summary>
     public class JobTests
     {
